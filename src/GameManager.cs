@@ -549,6 +549,8 @@ public class GameManager : MonoBehaviour
         Quiz.Instance.CorrectAnswers = tmpData.CorrectAnswers;
         Quiz.Instance.IncorrectAnswers = tmpData.IncorrectAnswers;
         DailyEatCounter = tmpData.DailyEatCounter;
+        m_LastEatenProducts = tmpData.LastEatenProducts;
+        m_EatHealthBonus = tmpData.EatHealthBonus;
         QuestManager.Instance.CheckForQuiz();
         DayCounter = tmpData.DayCounter;
         LeftDaysText.text = "Noch <br>" + (11 - DayCounter) + " Tage";
