@@ -167,8 +167,13 @@ public class GameTests : IDisposable
     public void FieldsTakeASeedGrowAndGiveThreeAndTheChickenTakesKitchenWaste()
     {
         Run("click NewGame", "click QuestOk", "click Market", "click Tab2", "click Buy0", "click Back", "click Field", "click Field0");
+        Transform tmpFieldWindow = Game.Windows[2].transform;
+        Animation tmpPicker = Enumerable.Range(0, tmpFieldWindow.childCount).Select(tmpFieldWindow.GetChild)
+            .First(obj => obj.name == "Products0").GetComponent<Animation>();
         Assert.Contains("Nicht genug Tomaten", Run("click Plant10"));
+        Assert.Equal("FadeInProducts", tmpPicker.lastPlayed);
         Run("click Plant9");
+        Assert.Equal("FadeOutProducts", tmpPicker.lastPlayed);
         Assert.Equal(new[] { 9, 0 }, FieldManager.Instance.Productions[0]);
         Assert.Equal(0, Game.StoredProducts[9]);
         Assert.Contains("Noch 3 Tage", Run("click Field0"));

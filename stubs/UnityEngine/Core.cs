@@ -96,6 +96,10 @@ namespace UnityEngine
             PlayerLoop.s_PendingDestroys.Add(obj);
         }
 
+        /// <summary>
+        /// Takes effect at once: the behaviours get OnDisable and the object leaves its parent and the
+        /// scene, so the parent's childCount drops now.
+        /// </summary>
         public static void DestroyImmediate(GameObject obj)
         {
             if (obj.m_Destroyed)
