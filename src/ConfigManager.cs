@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -143,15 +144,15 @@ public class ConfigManager
             {
                 DataProduct tmpD = new DataProduct();
                 // Numbers are parsed as float first so cells like "5.0" still give an int; the
-                // parse uses the current culture.
-                tmpD.ID = (int)float.Parse(tmpProduct[j]);
+                // parse uses the invariant culture, as the config's cells have a decimal point.
+                tmpD.ID = (int)float.Parse(tmpProduct[j], CultureInfo.InvariantCulture);
                 tmpD.PRODUCT = tmpProduct[j + 1];
                 tmpD.TABNAME = tmpProduct[j + 2];
-                tmpD.PRICE = float.Parse(tmpProduct[j + 3]);
-                tmpD.VALUE_ENVIRONMENT = (int)float.Parse(tmpProduct[j + 4]);
-                tmpD.VALUE_ECONOMY = (int)float.Parse(tmpProduct[j + 5]);
-                tmpD.VALUE_COMMUNITY = (int)float.Parse(tmpProduct[j + 6]);
-                tmpD.VALUE_HEALTH = (int)float.Parse(tmpProduct[j + 7]);
+                tmpD.PRICE = float.Parse(tmpProduct[j + 3], CultureInfo.InvariantCulture);
+                tmpD.VALUE_ENVIRONMENT = (int)float.Parse(tmpProduct[j + 4], CultureInfo.InvariantCulture);
+                tmpD.VALUE_ECONOMY = (int)float.Parse(tmpProduct[j + 5], CultureInfo.InvariantCulture);
+                tmpD.VALUE_COMMUNITY = (int)float.Parse(tmpProduct[j + 6], CultureInfo.InvariantCulture);
+                tmpD.VALUE_HEALTH = (int)float.Parse(tmpProduct[j + 7], CultureInfo.InvariantCulture);
                 tmpD.RECYCLING = tmpProduct[j + 8];
                 tmpD.ORIGIN = tmpProduct[j + 9];
                 // Column 10 is PRODUCTION and column 11 is PRODUCTINFO, the reverse of the
@@ -185,7 +186,7 @@ public class ConfigManager
                 return (new DataGlobal
                 {
                     GLOBALNAME = tmpGlobals[i][0],
-                    VALUE = float.Parse(tmpGlobals[i][1])
+                    VALUE = float.Parse(tmpGlobals[i][1], CultureInfo.InvariantCulture)
                 });
             }
         }
@@ -208,13 +209,13 @@ public class ConfigManager
             DataQuestion tmpD = new DataQuestion();
             // Question rows are one per line: id, text, four answers, then the correct-answer
             // column.
-            tmpD.ID = (int) float.Parse(tmpCourse[0]);
+            tmpD.ID = (int) float.Parse(tmpCourse[0], CultureInfo.InvariantCulture);
             tmpD.QUESTION = tmpCourse[1];
             tmpD.A = tmpCourse[2];
             tmpD.B = tmpCourse[3];
             tmpD.C = tmpCourse[4];
             tmpD.D = tmpCourse[5];
-            tmpD.CORRECT = (int) float.Parse(tmpCourse[6]);
+            tmpD.CORRECT = (int) float.Parse(tmpCourse[6], CultureInfo.InvariantCulture);
             configQuestion.Add(tmpD);
         }
         return configQuestion;
@@ -250,14 +251,13 @@ public class ConfigManager
         config = JsonConvert.DeserializeObject<Config>(tmpJson);
         instance.config = config;
         Debug.Log(instance.config.Sheets);
+        Loading = false;
         // Subscribers are notified only after config has been assigned.
         if (OnInitialized != null)
         {
             Debug.Log("Config Loaded");
             OnInitialized();
         }
-        
-        Loading = false;
     }
 
     public delegate void ConfigDelegate();

@@ -288,15 +288,16 @@ public class Recycling : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
 
     /// <summary>
     /// Swings the marker back and forth between the trash item and the target; the sine maps time
-    /// to a 0..1 range. Once the item is destroyed, the loop ends and the marker is hidden.
+    /// to a 0..1 range. Once the item is destroyed, the loop ends and the marker is hidden, until
+    /// the loop of another marked item shows it again.
     /// </summary>
     private IEnumerator QuestCheck(GameObject trashObject)
     {        
         m_TrashMarker.transform.position = trashObject.transform.position;
-        m_TrashMarker.SetActive(true);
 
         while (trashObject != null)
         {
+            m_TrashMarker.SetActive(true);
             m_TrashMarker.transform.position = Vector3.Lerp(trashObject.transform.position, m_TrashTarget.transform.position,
                 (Mathf.Sin(2 * Time.time) + 1) / 2);
 

@@ -74,6 +74,7 @@ public class SaveManager : MonoBehaviour {
         catch(System.Exception e)
         {
             System.Console.WriteLine(e);
+            file.Close();
 
             return false;
         }

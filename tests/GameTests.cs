@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -128,6 +129,20 @@ public class GameTests : IDisposable
         Run("click Buy3", "click Buy3", "click Buy3", "click Buy3");
         Assert.Equal(2f, Game.Money);
         Assert.Equal(4, Game.StoredProducts[20]);
+        // A comma locale reads the config's decimal points the same; the cleared list is parsed again.
+        CultureInfo tmpCulture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            ConfigManager.GetProducts().Clear();
+            m_Host.Start();
+            Run("click NewGame", "click QuestOk", "click Market", "click Buy0");
+            Assert.Equal(12.5f, Game.Money);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = tmpCulture;
+        }
     }
 
     [Fact]
