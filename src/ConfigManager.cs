@@ -202,36 +202,35 @@ public class ConfigManager
         if (configQuestion != null && configQuestion.Count > 0) return configQuestion;
         configQuestion = new List<DataQuestion>();
         
-        List<List<string>> tmpGolfCourse = instance.config.Sheets[(int) Sheets.QUESTIONS].Data;
-        for (int i = 1; i < tmpGolfCourse.Count; i++)
+        List<List<string>> tmpQuestions = instance.config.Sheets[(int) Sheets.QUESTIONS].Data;
+        for (int i = 1; i < tmpQuestions.Count; i++)
         {
-            List<string> tmpCourse = tmpGolfCourse[i];
+            List<string> tmpQuestion = tmpQuestions[i];
             DataQuestion tmpD = new DataQuestion();
             // Question rows are one per line: id, text, four answers, then the correct-answer
             // column.
-            tmpD.ID = (int) float.Parse(tmpCourse[0], CultureInfo.InvariantCulture);
-            tmpD.QUESTION = tmpCourse[1];
-            tmpD.A = tmpCourse[2];
-            tmpD.B = tmpCourse[3];
-            tmpD.C = tmpCourse[4];
-            tmpD.D = tmpCourse[5];
-            tmpD.CORRECT = (int) float.Parse(tmpCourse[6], CultureInfo.InvariantCulture);
+            tmpD.ID = (int) float.Parse(tmpQuestion[0], CultureInfo.InvariantCulture);
+            tmpD.QUESTION = tmpQuestion[1];
+            tmpD.A = tmpQuestion[2];
+            tmpD.B = tmpQuestion[3];
+            tmpD.C = tmpQuestion[4];
+            tmpD.D = tmpQuestion[5];
+            tmpD.CORRECT = (int) float.Parse(tmpQuestion[6], CultureInfo.InvariantCulture);
             configQuestion.Add(tmpD);
         }
         return configQuestion;
     }
 
     /// <summary>
-    /// Calling the Corroutine from a static method
+    /// Loads the config from a static method
     /// </summary>
     public static void LoadConfig()
     {
         Debug.Log("Loading Config");
         Loading = true;
 
-        // Loading is synchronous despite the name, so Loading is false again by the time this
-        // returns.
-        instance.LoadConfigCoroutine();
+        // Loading is synchronous, so Loading is false again by the time this returns.
+        instance.LoadConfigFromResources();
         
     }
 
@@ -243,7 +242,7 @@ public class ConfigManager
     /// <summary>
     /// Loads from Resources called config.json 
     /// </summary>
-    private void LoadConfigCoroutine()
+    private void LoadConfigFromResources()
     {
         // Resources.Load takes the path without extension, so this expects an asset whose name
         // itself is "config.json".
