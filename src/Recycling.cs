@@ -183,7 +183,7 @@ public class Recycling : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
             if (raycastResult.gameObject.CompareTag("Can"))
             {
                 // Looks up the product from the object name before the object is destroyed below.
-                var itemId = ConfigManager.GetProducts().Find(obj => obj.ID == int.Parse(DraggedObject.name));
+                var product = ConfigManager.GetProducts().Find(obj => obj.ID == int.Parse(DraggedObject.name));
                 // The whole stored count for this ID is zeroed, even when several items with the
                 // same ID are still on screen.
                 GameManager.Instance.StoredEmptyProducts[(int)float.Parse(DraggedObject.name)] = 0;
@@ -192,24 +192,24 @@ public class Recycling : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, 
                 DestroyImmediate(DraggedObject.gameObject);
 
                 // Recycling is correct
-                if (raycastResult.gameObject.name.Equals(itemId.RECYCLING))
+                if (raycastResult.gameObject.name.Equals(product.RECYCLING))
                 {
                     CounterCorrect++;
 
                     // The ID lists hold each ID once, while the counters count every drop, so
                     // three wrong drops of one ID give a count of 3 and a single list entry.
-                    if (!CorrectIds.Contains(itemId.ID))
+                    if (!CorrectIds.Contains(product.ID))
                     {
-                        CorrectIds.Add(itemId.ID);
+                        CorrectIds.Add(product.ID);
                     }
                 }
                 else
                 {
                     CounterFalse++;
 
-                    if (!FalseIds.Contains(itemId.ID))
+                    if (!FalseIds.Contains(product.ID))
                     {
-                        FalseIds.Add(itemId.ID);
+                        FalseIds.Add(product.ID);
                     }
                 }
 
