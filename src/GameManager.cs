@@ -181,10 +181,9 @@ public class GameManager : MonoBehaviour
             // Meters are not clamped here, so health can drop below 0 until another clamp or
             // RefreshUi shows an empty slider.
             Values[i] -= m_DailyValueDeceleration[i];
-            int tmpAmount = m_DailyValueDeceleration[i];
-            if (tmpAmount != 0)
+            if (m_DailyValueDeceleration[i] != 0)
             {
-                StartCoroutine(StartAddAmount(ValueSlider[i].fillRect.transform, -tmpAmount));
+                StartCoroutine(StartAddAmount(ValueSlider[i].fillRect.transform, -m_DailyValueDeceleration[i]));
             }
         }
         Money += m_DailyCash;
@@ -305,26 +304,22 @@ public class GameManager : MonoBehaviour
                 // throw risk as AddResource.
                 StoredEmptyProducts.Add(tmpProduct.ID, 0);
             }
-            int tmpValue = 0;
             // Buying changes economy, environment and community but not health; health rises only
             // through eating.
             Values[1] += tmpProduct.VALUE_ECONOMY;
-            tmpValue = tmpProduct.VALUE_ECONOMY;
-            if (tmpValue != 0)
+            if (tmpProduct.VALUE_ECONOMY != 0)
             {
-                StartCoroutine(StartAddAmount(ValueSlider[1].fillRect.transform, tmpValue));
+                StartCoroutine(StartAddAmount(ValueSlider[1].fillRect.transform, tmpProduct.VALUE_ECONOMY));
             }
             Values[2] += tmpProduct.VALUE_ENVIRONMENT;
-            tmpValue = tmpProduct.VALUE_ENVIRONMENT;
-            if (tmpValue != 0)
+            if (tmpProduct.VALUE_ENVIRONMENT != 0)
             {
-                StartCoroutine(StartAddAmount(ValueSlider[2].fillRect.transform, tmpValue));
+                StartCoroutine(StartAddAmount(ValueSlider[2].fillRect.transform, tmpProduct.VALUE_ENVIRONMENT));
             }
             Values[3] += tmpProduct.VALUE_COMMUNITY;
-            tmpValue = tmpProduct.VALUE_COMMUNITY;
-            if (tmpValue != 0)
+            if (tmpProduct.VALUE_COMMUNITY != 0)
             {
-                StartCoroutine(StartAddAmount(ValueSlider[3].fillRect.transform, tmpValue));
+                StartCoroutine(StartAddAmount(ValueSlider[3].fillRect.transform, tmpProduct.VALUE_COMMUNITY));
             }
 
             // The clamp starts at index 1 because health is not touched by a purchase.
@@ -405,10 +400,9 @@ public class GameManager : MonoBehaviour
                 // Example: three distinct products give 1, 2, then 3 health; repeating one gives 1
                 // and the next new product then gives 2.
                 Values[0] += m_EatHealthBonus;
-                int tmpValue = m_EatHealthBonus;
-                if (tmpValue != 0)
+                if (m_EatHealthBonus != 0)
                 {
-                    StartCoroutine(StartAddAmount(ValueSlider[0].fillRect.transform, tmpValue));
+                    StartCoroutine(StartAddAmount(ValueSlider[0].fillRect.transform, m_EatHealthBonus));
                 }
                 if (!m_LastEatenProducts.Contains(tmpProduct.ID))
                 {
@@ -514,7 +508,6 @@ public class GameManager : MonoBehaviour
         ConfigManager configManager = new ConfigManager();
         configManager.Awake();
         ConfigManager.LoadConfig();
-        List<DataProduct> tmpP = ConfigManager.GetProducts();
         // A fresh game is always built first; a saved game replaces it only through LoadGame.
         StartGame();
         ContinueButton.interactable = SaveManager.Instance.LoadFile();

@@ -42,9 +42,7 @@ public class Shop : MonoBehaviour
     /// </summary>
     public void BuyResource(int index)
     {
-        var tmpId = m_ActualProducts[index].ID;
-
-        GameManager.Instance.BuyResource(tmpId);
+        GameManager.Instance.BuyResource(m_ActualProducts[index].ID);
     }
 
     public void ShowResourceInformation(int index)
